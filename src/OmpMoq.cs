@@ -10,7 +10,6 @@ using Rendario.SharedObjects;
 using Rendario.Types;
 using Moq;
 using SourceSmokeControllerDriver;
-using Common.Metadata.MetadataQuantified;
 using Rendario.Applications.Common.Types;
 
 namespace Rendario.Applications.Common.TestUtils
@@ -233,7 +232,7 @@ namespace Rendario.Applications.Common.TestUtils
             // read the exposure time from index 0.
             double[] shapingTimes = { shapingTime };
 
-            Mock<ISuperXDetector> mockedSuperXDetector = new Mock<ISuperXDetector>(superXDetectors.FirstOrDefault());
+            Mock<ISuperXDetector> mockedSuperXDetector = Mock.Get(superXDetectors.FirstOrDefault());
             mockedSuperXDetector.Setup(p => p.ShapingTimes).Returns(shapingTimes);
         }
         #endregion
@@ -768,7 +767,7 @@ namespace Rendario.Applications.Common.TestUtils
             Projection.Setup(x => x.Mode).Returns(ProjectionMode.STEM);
 
             Illumination.Setup(x => x.ProbeMode).Returns(ProbeMode.NANOPROBE);
-            Illumination.Setup(x => x.IlluminationMode).Returns(IlluminationMode.STEM);
+            Illumination.Setup(x => x.IlluminationMode).Returns(Rendario.Applications.Common.Omp.Interface.IlluminationMode.STEM);
         }
 
         /// <summary>
