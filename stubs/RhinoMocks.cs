@@ -27,8 +27,8 @@ namespace Rhino.Mocks
         private static readonly ConditionalWeakTable<object, Dictionary<string, object>> StubbedCalls = new ConditionalWeakTable<object, Dictionary<string, object>>();
 
         /// <summary>
-        /// Stubs a call: the first of its stubs that has answers left answers it, and when none has,
-        /// the call answers the default.
+        /// Stubs a call: a stub under PropertyBehavior answers it ahead of the others; else the first
+        /// of its stubs that has answers left answers it, and when none has, the call answers the default.
         /// </summary>
         public static MethodOptions<R> Stub<T, R>(this T mock, Expression<Func<T, R>> call) where T : class
         {
@@ -42,8 +42,14 @@ namespace Rhino.Mocks
                 Mock.Get(mock).Setup(call).Returns(() => Answer(answers));
             }
 
-            var options = new MethodOptions<R>(property => Mock.Get(mock).SetupSet<R>(Setter(call)).Callback(value => property.Return(value)));
-            ((List<MethodOptions<R>>)stubs).Add(options);
+            var stubList = (List<MethodOptions<R>>)stubs;
+            var options = new MethodOptions<R>(property =>
+            {
+                stubList.Remove(property);
+                stubList.Insert(0, property);
+                Mock.Get(mock).SetupSet<R>(Setter(call)).Callback(value => property.Return(value));
+            });
+            stubList.Add(options);
             return options;
         }
 

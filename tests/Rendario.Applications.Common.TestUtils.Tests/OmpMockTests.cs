@@ -260,6 +260,24 @@ namespace Rendario.Applications.Common.TestUtils.Tests
             }
         }
 
+        [Test]
+        public void FakeStemModeThenActivateOmpMock_ReadsTheActivatedAndWrittenValues()
+        {
+            using (var ompMock = new OmpMock())
+            {
+                ompMock.FakeStemMode();
+                ompMock.ActivateOmpMock();
+                var optics = OmpFactory.Instrument.Column.Optics;
+
+                Assert.AreEqual(ProjectionMode.Imaging, optics.Projection.Mode);
+                Assert.AreEqual(ProbeMode.Parallel, optics.Illumination.ProbeMode);
+
+                optics.Projection.Mode = ProjectionMode.Diffraction;
+
+                Assert.AreEqual(ProjectionMode.Diffraction, optics.Projection.Mode);
+            }
+        }
+
         /// <summary>
         /// The name and ranges that both mocks' ActivateEnergyFilterOmpMock set.
         /// </summary>
