@@ -1,4 +1,5 @@
 // Stand-in for the product's imaging library (Rendario.Imaging): an image that holds its pixels, and the fill that RIPL does.
+// Its enums start at 1, so that a value nobody set is none of their members.
 using System;
 using System.Drawing;
 using Rendario.Common.Metadata;
@@ -24,12 +25,12 @@ namespace Rendario.Imaging
 
         public enum Encoding
         {
-            Monochrome
+            Monochrome = 1
         }
 
         public enum Access
         {
-            Default,
+            Default = 1,
             ReadWrite
         }
 

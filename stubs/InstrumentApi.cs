@@ -1,4 +1,5 @@
 // Stand-in for the microscope's instrument API (Rendario.Applications.Common.Omp.Interface): a device API, not rebuilt.
+// Its enums start at 1, so that a value nobody set is none of their members; RendarioSourceType and the empty StageAxisMask keep their numbering.
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
@@ -27,26 +28,26 @@ namespace Rendario.Applications.Common.Omp.Interface
 
     public enum ValveState
     {
-        Closed,
+        Closed = 1,
         Open,
         Opened
     }
 
     public enum HighVoltageState
     {
-        Off,
+        Off = 1,
         On
     }
 
     public enum InstrumentMode
     {
-        Tem,
+        Tem = 1,
         STEM
     }
 
     public enum ProjectionMode
     {
-        Imaging,
+        Imaging = 1,
         Diffraction,
         LowMagnification,
         STEM
@@ -54,31 +55,31 @@ namespace Rendario.Applications.Common.Omp.Interface
 
     public enum OpticalMode
     {
-        Diffraction,
+        Diffraction = 1,
         Nano
     }
 
     public enum IlluminationMode
     {
-        Probe,
+        Probe = 1,
         STEM
     }
 
     public enum DetectorInsertionState
     {
-        Retracted,
+        Retracted = 1,
         Inserted
     }
 
     public enum DetectorType
     {
-        SingleChannel,
+        SingleChannel = 1,
         Stem
     }
 
     public enum Detector
     {
-        DF,
+        DF = 1,
         Virtual_BF,
         Virtual_LAADF_Inner,
         Virtual_LAADF_Back,
@@ -94,7 +95,7 @@ namespace Rendario.Applications.Common.Omp.Interface
 
     public enum ApertureMechanismId
     {
-        C1,
+        C1 = 1,
         C2,
         CL,
         OL,
@@ -104,30 +105,30 @@ namespace Rendario.Applications.Common.Omp.Interface
 
     public enum ApertureMechanismType
     {
-        Aperture,
+        Aperture = 1,
         Bidirectional,
         Unidirectional
     }
 
     public enum ApertureMechanismState
     {
-        Out
+        Out = 1
     }
 
     public enum ShutteringMode
     {
-        AfterSpecimen,
+        AfterSpecimen = 1,
         Electronic
     }
 
     public enum MicroscopeType
     {
-        Titan
+        Titan = 1
     }
 
     public enum StageState
     {
-        Ready
+        Ready = 1
     }
 
     public enum StageAxisMask
@@ -136,7 +137,7 @@ namespace Rendario.Applications.Common.Omp.Interface
 
     public enum BioQuantumCameraDetectorType
     {
-        GIF
+        GIF = 1
     }
 
     public interface IInstrument

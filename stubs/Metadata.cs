@@ -1,4 +1,5 @@
 // Stand-in for the product's metadata library (Rendario.Common.Metadata): plain holders of what is set.
+// Its enums start at 1, so that a value nobody set is none of their members.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -10,52 +11,52 @@ namespace Rendario.Common.Metadata
 {
     public enum DarkGainCorrection
     {
-        Dark
+        Dark = 1
     }
 
     public enum Shutter
     {
-        Closed
+        Closed = 1
     }
 
     public enum ScanningDetectorType
     {
-        Exotic
+        Exotic = 1
     }
 
     public enum ShutterState
     {
-        Overscan
+        Overscan = 1
     }
 
     public enum ColumnOperatingTemSubMode
     {
-        Imaging
+        Imaging = 1
     }
 
     public enum HighMagnificationSubMode
     {
-        DIFF
+        DIFF = 1
     }
 
     public enum EntranceApertureType
     {
-        Big
+        Big = 1
     }
 
     public enum Holder
     {
-        SideEntry
+        SideEntry = 1
     }
 
     public enum SampleLoader
     {
-        Inserted
+        Inserted = 1
     }
 
     public enum VacuumMode
     {
-        UltraHighVacuum
+        UltraHighVacuum = 1
     }
 
     /// <summary>

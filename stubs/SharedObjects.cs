@@ -1,23 +1,24 @@
 // Stand-in for the microscope's shared column objects (Rendario.SharedObjects): a device API, not rebuilt.
+// Its enums start at 1, so that a value nobody set is none of their members.
 namespace Rendario.SharedObjects
 {
     public enum ColumnOperatingMode
     {
-        Full,
+        Full = 1,
         Tem,
         Stem
     }
 
     public enum ObjectiveLensMode
     {
-        On,
+        On = 1,
         Lowmag,
         HighMagnification
     }
 
     public enum ProjectorMode
     {
-        Imaging,
+        Imaging = 1,
         Tem,
         Stem,
         INDIFF
@@ -25,7 +26,7 @@ namespace Rendario.SharedObjects
 
     public enum ProbeMode
     {
-        Parallel,
+        Parallel = 1,
         Convergent,
         Micro,
         NANOPROBE
@@ -33,13 +34,13 @@ namespace Rendario.SharedObjects
 
     public enum IlluminationMode
     {
-        Probe,
+        Probe = 1,
         SPEC
     }
 
     public enum IlluminationProbeSubMode
     {
-        DIFF
+        DIFF = 1
     }
 
     /// <summary>

@@ -1,4 +1,5 @@
 // Stand-in for the product's types libraries (Rendario.Applications.Common.Types, Rendario.Common.Types, Rendario.Types).
+// Its enums start at 1, so that a value nobody set is none of their members.
 using System.Collections.Generic;
 using System.IO;
 
@@ -6,7 +7,7 @@ namespace Rendario.Applications.Common.Types
 {
     public enum CameraLocation
     {
-        Bottom,
+        Bottom = 1,
         PostColumn,
         Corrector,
         SEMCamera,
@@ -15,7 +16,7 @@ namespace Rendario.Applications.Common.Types
 
     public enum SourceType
     {
-        SchottkyEmitter,
+        SchottkyEmitter = 1,
         XFEG
     }
 
@@ -78,7 +79,7 @@ namespace Rendario.Common.Types
 {
     public enum Unit
     {
-        Meter
+        Meter = 1
     }
 
     public class PhysicalValue
