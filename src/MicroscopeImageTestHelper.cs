@@ -25,8 +25,8 @@ namespace Rendario.Applications.Common.TestUtils
         public static MicroscopeData CreateMicroscopeData()
         {
             MicroscopeData microscopeData = new MicroscopeData();
-            // Guid.Empty keeps the identifier identical across calls, so two instances built here
-            // can be compared field by field.
+            // Guid.Empty and the fixed acquisition date keep the identifier and date identical across
+            // calls, so two instances built here can be compared field by field.
             microscopeData.Core.Guid = Guid.Empty;
             microscopeData.Core.ApplicationSoftware = "test";
             microscopeData.Core.ApplicationSoftwareVersion = "1.2.3.4";
@@ -39,7 +39,7 @@ namespace Rendario.Applications.Common.TestUtils
             microscopeData.Instrument.ComputerName = "testhost01";
 
             // Acquisition
-            microscopeData.Acquisition.AcquisitionDateTime = DateTime.Now;
+            microscopeData.Acquisition.AcquisitionDateTime = new DateTime(2000, 1, 1, 0, 0, 0, DateTimeKind.Local);
 
             // Camera
             microscopeData.Acquisition.Camera.Binning = new Point(2, 2);

@@ -457,16 +457,13 @@ namespace Rendario.Applications.Common.TestUtils
             {
                 for (int i = 0; i < repeat; i++)
                 {
-                    // The result's own image is swapped for a fresh clone on every pass, so the
-                    // caller's RawImageResult no longer holds the image it was passed in with
-                    // after this method runs.
-                    rawImageResult.RawImage = rawImageResult.RawImage.Clone(Imaging.RawImage.Access.Default);
-                    var duplicatedRawImageResult = new RawImageResult(rawImageResult.RawImage.Clone(Imaging.RawImage.Access.Default), null, rawImageResult.Metadata, MetadataConverterHelper);
-                    // Two Return calls are chained on one stub, so the later one, the duplicated
-                    // result, is what this expectation hands back, and Repeat.Once limits it to a
-                    // single call. Each pass adds one more one-shot stub, so repeat passes give
-                    // repeat acquisitions.
-                    Acquisition.Stub(x => x.AcquireCcdImage(Arg<ICameraSetting>.Is.Anything)).Return(rawImageResult).Return(duplicatedRawImageResult).Repeat.Once();
+                    // Each queued result holds its own clone of the image; the caller's
+                    // RawImageResult keeps the image it was passed in with.
+                    var rawImageDuplicate = rawImageResult.RawImage.Clone(Imaging.RawImage.Access.Default);
+                    var duplicatedRawImageResult = new RawImageResult(rawImageDuplicate, null, rawImageResult.Metadata, MetadataConverterHelper);
+                    // Repeat.Once limits the duplicated result to a single call. Each pass adds one
+                    // more one-shot stub, so repeat passes give repeat acquisitions.
+                    Acquisition.Stub(x => x.AcquireCcdImage(Arg<ICameraSetting>.Is.Anything)).Return(duplicatedRawImageResult).Repeat.Once();
                 }
             }
         }

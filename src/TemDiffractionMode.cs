@@ -30,15 +30,16 @@ namespace Rendario.Applications.Common.TestUtils
 
         public void Dispose()
         {
-            // Each value is written back only when it differs from the saved one.
-            if (OmpFactory.Instrument.Mode != currentInstrumentMode)
-            {
-                OmpFactory.Instrument.Mode = currentInstrumentMode;
-            }
-
+            // Each value is written back only when it differs from the saved one; the projection
+            // mode first, so it is restored while the instrument is still in TEM.
             if (OmpFactory.Instrument.Column.Optics.Projection.Mode != currentProjectionMode)
             {
                 OmpFactory.Instrument.Column.Optics.Projection.Mode = currentProjectionMode;
+            }
+
+            if (OmpFactory.Instrument.Mode != currentInstrumentMode)
+            {
+                OmpFactory.Instrument.Mode = currentInstrumentMode;
             }
         }
     }

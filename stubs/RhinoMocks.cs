@@ -47,7 +47,7 @@ namespace Rhino.Mocks
             {
                 stubList.Remove(property);
                 stubList.Insert(0, property);
-                Mock.Get(mock).SetupSet<R>(Setter(call)).Callback(value => property.Return(value));
+                Mock.Get(mock).SetupSet<R>(Setter(call)).Callback(value => property.Value = value);
             });
             stubList.Add(options);
             return options;
@@ -128,13 +128,21 @@ namespace Rhino.Mocks
         /// </summary>
         internal int? AnswersLeft { get; set; }
 
-        internal R Value { get; private set; }
+        internal R Value { get; set; }
+
+        private bool returnIsSet;
 
         /// <summary>
-        /// The call answers value; a later Return replaces an earlier one.
+        /// The call answers value; a second Return on the same stub throws, as in Rhino Mocks.
         /// </summary>
         public MethodOptions<R> Return(R value)
         {
+            if (returnIsSet)
+            {
+                throw new InvalidOperationException("The result for this call has already been set up.");
+            }
+
+            returnIsSet = true;
             Value = value;
             return this;
         }

@@ -15,8 +15,9 @@ namespace Rendario.Applications.Common.TestUtils.Tests
         public void CreateMicroscopeData_EveryCall_GivesNewDataWithEveryFieldSet()
         {
             var data = MicroscopeImageTestHelper.CreateMicroscopeData();
+            var other = MicroscopeImageTestHelper.CreateMicroscopeData();
 
-            Assert.AreNotSame(data, MicroscopeImageTestHelper.CreateMicroscopeData());
+            Assert.AreNotSame(data, other);
             Assert.AreEqual(Guid.Empty, data.Core.Guid);
             Assert.AreEqual("test", data.Core.ApplicationSoftware);
             Assert.AreEqual("1.2.3.4", data.Core.ApplicationSoftwareVersion);
@@ -25,7 +26,7 @@ namespace Rendario.Applications.Common.TestUtils.Tests
             Assert.AreEqual("Test", data.Instrument.InstrumentID);
             Assert.AreEqual("Titan", data.Instrument.InstrumentModel);
             Assert.AreEqual("testhost01", data.Instrument.ComputerName);
-            Assert.That(data.Acquisition.AcquisitionDateTime, Is.EqualTo(DateTime.Now).Within(TimeSpan.FromMinutes(1)));
+            Assert.AreEqual(other.Acquisition.AcquisitionDateTime, data.Acquisition.AcquisitionDateTime);
 
             var camera = data.Acquisition.Camera;
             Assert.AreEqual(new Point(2, 2), camera.Binning);

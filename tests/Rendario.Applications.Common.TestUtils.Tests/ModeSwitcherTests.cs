@@ -122,7 +122,14 @@ namespace Rendario.Applications.Common.TestUtils.Tests
         public void TemDiffractionMode_SetsTemDiffractionAndRestoresOnDispose()
         {
             ompMoq.Instrument.SetupProperty(x => x.Mode, InstrumentMode.STEM);
-            ompMoq.Projection.SetupProperty(x => x.Mode, ProjectionMode.Imaging);
+            var projectionMode = ProjectionMode.Imaging;
+            var instrumentModeAtProjectionWrite = InstrumentMode.STEM;
+            ompMoq.Projection.Setup(x => x.Mode).Returns(() => projectionMode);
+            ompMoq.Projection.SetupSet(x => x.Mode = It.IsAny<ProjectionMode>()).Callback<ProjectionMode>(mode =>
+            {
+                projectionMode = mode;
+                instrumentModeAtProjectionWrite = OmpFactory.Instrument.Mode;
+            });
 
             using (new TemDiffractionMode())
             {
@@ -132,6 +139,7 @@ namespace Rendario.Applications.Common.TestUtils.Tests
 
             Assert.AreEqual(InstrumentMode.STEM, OmpFactory.Instrument.Mode);
             Assert.AreEqual(ProjectionMode.Imaging, OmpFactory.Instrument.Column.Optics.Projection.Mode);
+            Assert.AreEqual(InstrumentMode.Tem, instrumentModeAtProjectionWrite, "the projection mode is restored in TEM");
         }
 
         private static Mock<IEdxDetector> EdxDetector(bool isRetractable, DetectorInsertionState insertionState)
