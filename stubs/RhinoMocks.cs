@@ -115,6 +115,8 @@ namespace Rhino.Mocks
     {
         private readonly Action<MethodOptions<R>> keepWrittenValues;
 
+        private bool returnIsSet;
+
         internal MethodOptions(Action<MethodOptions<R>> keepWrittenValues)
         {
             this.keepWrittenValues = keepWrittenValues;
@@ -129,8 +131,6 @@ namespace Rhino.Mocks
         internal int? AnswersLeft { get; set; }
 
         internal R Value { get; set; }
-
-        private bool returnIsSet;
 
         /// <summary>
         /// The call answers value; a second Return on the same stub throws, as in Rhino Mocks.
