@@ -49,65 +49,65 @@ namespace Rendario.Applications.Common.TestUtils
             OmpFactory.SetInstrument(Instrument);
 
             Column = MockRepository.GenerateMock<IColumn>();
-            ((IInstrument)Instrument).Stub(x => x.Column).Return(Column);
+            Instrument.Stub(x => x.Column).Return(Column);
 
             Stage = MockRepository.GenerateMock<IStage>();
-            ((IColumn)Column).Stub(x => x.Stage).Return(Stage);
+            Column.Stub(x => x.Stage).Return(Stage);
 
             PiezoStage = MockRepository.GenerateMock<IPiezoStage>();
-            ((IStage)Stage).Stub(x => x.PiezoStage).Return(PiezoStage);
+            Stage.Stub(x => x.PiezoStage).Return(PiezoStage);
 
             Optics = MockRepository.GenerateMock<IOptics>();
-            ((IColumn)Column).Stub(x => x.Optics).Return(Optics);
+            Column.Stub(x => x.Optics).Return(Optics);
 
             Source = MockRepository.GenerateMock<ISource>();
 
             FieldEmissionSource = MockRepository.GenerateMock<IFieldEmissionSource>();
-            ((ISource)Source).Stub(x => x.FieldEmissionSource).Return(FieldEmissionSource);
+            Source.Stub(x => x.FieldEmissionSource).Return(FieldEmissionSource);
 
             // A real GunLens value is used here, not a mock, so its two constructor arguments are
             // the values that GetGunLens hands to the code under test.
             AGunLens = new GunLens(3, 0);
-            ((IFieldEmissionSource)FieldEmissionSource).Stub(x => x.GetGunLens()).Return(AGunLens);
+            FieldEmissionSource.Stub(x => x.GetGunLens()).Return(AGunLens);
 
-            ((IColumn)Column).Stub(x => x.Source).Return(Source);
+            Column.Stub(x => x.Source).Return(Source);
 
             Illumination = MockRepository.GenerateMock<IIllumination>();
-            ((IOptics)Optics).Stub(x => x.Illumination).Return(Illumination);
+            Optics.Stub(x => x.Illumination).Return(Illumination);
 
             Projection = MockRepository.GenerateMock<IProjection>();
-            ((IProjection)Projection).Stub(p => p.Alignments).Repeat.Any().Return(MockRepository.GenerateMock<IProjectionAlignments>());
-            ((IOptics)Optics).Stub(x => x.Projection).Return(Projection);
+            Projection.Stub(p => p.Alignments).Repeat.Any().Return(MockRepository.GenerateMock<IProjectionAlignments>());
+            Optics.Stub(x => x.Projection).Return(Projection);
 
             EnergyFilter = MockRepository.GenerateMock<IEnergyFilter>();
-            ((IOptics)Optics).Stub(x => x.Energyfilter).Return(EnergyFilter);
+            Optics.Stub(x => x.Energyfilter).Return(EnergyFilter);
 
             Vacuum = MockRepository.GenerateMock<IVacuum>();
-            ((IInstrument)Instrument).Stub(x => x.Vacuum).Return(Vacuum);
+            Instrument.Stub(x => x.Vacuum).Return(Vacuum);
 
             Detectors = MockRepository.GenerateMock<IDetectors>();
-            ((IInstrument)Instrument).Stub(x => x.Detectors).Return(Detectors);
+            Instrument.Stub(x => x.Detectors).Return(Detectors);
 
             Acquisition = MockRepository.GenerateMock<IAcquisition>();
-            ((IInstrument)Instrument).Stub(x => x.Acquisition).Return(Acquisition);
+            Instrument.Stub(x => x.Acquisition).Return(Acquisition);
 
             Configuration = MockRepository.GenerateMock<IConfiguration>();
-            ((IInstrument)Instrument).Stub(x => x.Configuration).Return(Configuration);
+            Instrument.Stub(x => x.Configuration).Return(Configuration);
 
             Screen = MockRepository.GenerateMock<IScreen>();
-            ((IInstrument)Instrument).Stub(x => x.Screen).Return(Screen);
+            Instrument.Stub(x => x.Screen).Return(Screen);
 
             Scan = MockRepository.GenerateMock<IScan>();
-            ((IInstrument)Instrument).Stub(x => x.Scan).Return(Scan);
+            Instrument.Stub(x => x.Scan).Return(Scan);
 
             CmosProtector = MockRepository.GenerateMock<ICmosProtector>();
-            ((IInstrument)Instrument).Stub(x => x.CmosProtector).Return(CmosProtector);
+            Instrument.Stub(x => x.CmosProtector).Return(CmosProtector);
 
             ProbeCorrector = MockRepository.GenerateMock<IProbeCorrector>();
-            ((IOptics)Optics).Stub(x => x.ProbeCorrector).Return(ProbeCorrector);
+            Optics.Stub(x => x.ProbeCorrector).Return(ProbeCorrector);
 
             MetadataConverterHelper = MockRepository.GenerateMock<IMetadataConverterHelper>();
-            ((IInstrument)Instrument).Stub(x => x.MetadataConverterHelper).Return(MetadataConverterHelper);
+            Instrument.Stub(x => x.MetadataConverterHelper).Return(MetadataConverterHelper);
         }
 
         /// <summary>
@@ -125,7 +125,7 @@ namespace Rendario.Applications.Common.TestUtils
         /// </summary>
         public static void DisposeOmpMock(OmpMock ompMock)
         {
-            ((IInstrument)ompMock.Instrument).Stub(x => x.IsDisposed).Return(true);
+            ompMock.Instrument.Stub(x => x.IsDisposed).Return(true);
         }
 
         /// <summary>
@@ -135,8 +135,8 @@ namespace Rendario.Applications.Common.TestUtils
         public static OmpMock CreateOperationalMicroscope(ValveState columnValvesState = ValveState.Opened)
         {
             var ompMock = new OmpMock();
-            ((IVacuum)ompMock.Vacuum).Stub(x => x.ColumnValvesState).Return(columnValvesState);
-            ((ISource)ompMock.Source).Stub(x => x.HVState).Return(HighVoltageState.Off);
+            ompMock.Vacuum.Stub(x => x.ColumnValvesState).Return(columnValvesState);
+            ompMock.Source.Stub(x => x.HVState).Return(HighVoltageState.Off);
             return ompMock;
         }
 
@@ -161,7 +161,7 @@ namespace Rendario.Applications.Common.TestUtils
             // With 0 the list is empty.
             IEnumerable<ISuperXDetector> superXDetectors = Enumerable.Repeat(MockRepository.GenerateMock<ISuperXDetector>(), nrSuperXDetectors);
             IList<IEdxDetector> edxDetectors = superXDetectors.Cast<IEdxDetector>().ToList();
-            ((IDetectors)engine.Detectors).Stub(x => x.EdxDetectors).Return(edxDetectors);
+            engine.Detectors.Stub(x => x.EdxDetectors).Return(edxDetectors);
             return engine;
         }
 
@@ -174,7 +174,7 @@ namespace Rendario.Applications.Common.TestUtils
         {
             var superXDetectors = SuperXDetectors(OmpFactory.Instrument.Detectors);
             var superXDetector = superXDetectors.FirstOrDefault();
-            ((ISuperXDetector)superXDetector).Stub(p => p.ShapingTimes).Return(new[] { shapingTime });
+            superXDetector.Stub(p => p.ShapingTimes).Return(new[] { shapingTime });
         }
 
         /// <summary>
@@ -185,27 +185,27 @@ namespace Rendario.Applications.Common.TestUtils
         /// </summary>
         public void ActivateOmpMock()
         {
-            ((IColumn)Instrument.Column).Stub(x => x.Mode).PropertyBehavior();
-            ((IColumn)Instrument.Column).Stub(x => x.ApertureMechanisms).Return(GetApertureMechanismMock());
-            ((IIllumination)Instrument.Column.Optics.Illumination).Stub(x => x.SpotSizeIndex).PropertyBehavior();
-            ((IProjection)Instrument.Column.Optics.Projection).Stub(x => x.Mode).PropertyBehavior();
-            ((IProjection)Instrument.Column.Optics.Projection).Stub(x => x.CameraLengthIndex).PropertyBehavior();
-            ((IProjection)Instrument.Column.Optics.Projection).Stub(x => x.MagnificationIndex).PropertyBehavior();
-            ((IProjection)Instrument.Column.Optics.Projection).Stub(x => x.Magnification).PropertyBehavior();
-            ((IIllumination)Instrument.Column.Optics.Illumination).Stub(x => x.Intensity).PropertyBehavior();
-            ((IIllumination)Instrument.Column.Optics.Illumination).Stub(x => x.IlluminatedAreaDiameter).PropertyBehavior();
-            ((IIllumination)Instrument.Column.Optics.Illumination).Stub(x => x.BeamShift).PropertyBehavior();
-            ((IIllumination)Instrument.Column.Optics.Illumination).Stub(x => x.BeamAlignmentShift).PropertyBehavior();
-            ((IIllumination)Instrument.Column.Optics.Illumination).Stub(x => x.IsIntensityZoomEnabled).PropertyBehavior();
-            ((IIllumination)Instrument.Column.Optics.Illumination).Stub(x => x.ProbeMode).PropertyBehavior();
-            ((IIllumination)Instrument.Column.Optics.Illumination).Stub(x => x.BeamConvergence).PropertyBehavior();
-            ((IIllumination)Instrument.Column.Optics.Illumination).Stub(x => x.StemMagnification).PropertyBehavior();
-            ((IIllumination)Instrument.Column.Optics.Illumination).Stub(x => x.IsIntensityDefocusAvailable).Return(true);
-            ((IIllumination)Instrument.Column.Optics.Illumination).Stub(x => x.IntensityDefocus).PropertyBehavior();
-            ((IOptics)Instrument.Column.Optics).Stub(x => x.AutoNormalizeEnabled).PropertyBehavior();
-            ((IStage)Instrument.Column.Stage).Stub(x => x.State).Return(StageState.Ready);
-            ((IStage)Instrument.Column.Stage).Stub(x => x.Move(Arg<StagePosition>.Is.Anything, Arg<bool>.Is.Anything, Arg<StageAxisMask>.Is.Anything));
-            ((ISource)Instrument.Column.Source).Stub(x => x.Type).Return(SourceType.XFEG);
+            Instrument.Column.Stub(x => x.Mode).PropertyBehavior();
+            Instrument.Column.Stub(x => x.ApertureMechanisms).Return(GetApertureMechanismMock());
+            Instrument.Column.Optics.Illumination.Stub(x => x.SpotSizeIndex).PropertyBehavior();
+            Instrument.Column.Optics.Projection.Stub(x => x.Mode).PropertyBehavior();
+            Instrument.Column.Optics.Projection.Stub(x => x.CameraLengthIndex).PropertyBehavior();
+            Instrument.Column.Optics.Projection.Stub(x => x.MagnificationIndex).PropertyBehavior();
+            Instrument.Column.Optics.Projection.Stub(x => x.Magnification).PropertyBehavior();
+            Instrument.Column.Optics.Illumination.Stub(x => x.Intensity).PropertyBehavior();
+            Instrument.Column.Optics.Illumination.Stub(x => x.IlluminatedAreaDiameter).PropertyBehavior();
+            Instrument.Column.Optics.Illumination.Stub(x => x.BeamShift).PropertyBehavior();
+            Instrument.Column.Optics.Illumination.Stub(x => x.BeamAlignmentShift).PropertyBehavior();
+            Instrument.Column.Optics.Illumination.Stub(x => x.IsIntensityZoomEnabled).PropertyBehavior();
+            Instrument.Column.Optics.Illumination.Stub(x => x.ProbeMode).PropertyBehavior();
+            Instrument.Column.Optics.Illumination.Stub(x => x.BeamConvergence).PropertyBehavior();
+            Instrument.Column.Optics.Illumination.Stub(x => x.StemMagnification).PropertyBehavior();
+            Instrument.Column.Optics.Illumination.Stub(x => x.IsIntensityDefocusAvailable).Return(true);
+            Instrument.Column.Optics.Illumination.Stub(x => x.IntensityDefocus).PropertyBehavior();
+            Instrument.Column.Optics.Stub(x => x.AutoNormalizeEnabled).PropertyBehavior();
+            Instrument.Column.Stage.Stub(x => x.State).Return(StageState.Ready);
+            Instrument.Column.Stage.Stub(x => x.Move(Arg<StagePosition>.Is.Anything, Arg<bool>.Is.Anything, Arg<StageAxisMask>.Is.Anything));
+            Instrument.Column.Source.Stub(x => x.Type).Return(SourceType.XFEG);
 
             // These writes only stick because of the PropertyBehavior stubs above, so this block
             // must stay after them.
@@ -243,16 +243,16 @@ namespace Rendario.Applications.Common.TestUtils
         /// </summary>
         public void ActivateEnergyFilterOmpMock()
         {
-            ((IEnergyFilter)EnergyFilter).Stub(x => x.PrismEnergyShift).PropertyBehavior();
-            ((IEnergyFilter)EnergyFilter).Stub(x => x.GetPrismEnergyShiftRange()).Return(new RangeData<double>(-10000, 10000));
-            ((IEnergyFilter)EnergyFilter).Stub(x => x.AdjustVoltage).PropertyBehavior();
-            ((IEnergyFilter)EnergyFilter).Stub(x => x.DriftTubeVoltage).PropertyBehavior();
-            ((IEnergyFilter)EnergyFilter).Stub(x => x.HighTensionOffset).PropertyBehavior();
-            ((IEnergyFilter)EnergyFilter).Stub(x => x.GetHighTensionOffsetRange()).Return(new RangeData<double>(-50, 3000));
-            ((IEnergyFilter)EnergyFilter).Stub(x => x.SlitWidth).PropertyBehavior();
-            ((IEnergyFilter)EnergyFilter).Stub(x => x.GetSlitWidthRange()).Return(new RangeData<double>(0, 12));
-            ((IEnergyFilter)EnergyFilter).Stub(x => x.Name).Return("Quantum");
-            ((IEnergyFilter)EnergyFilter).Stub(x => x.Mode).PropertyBehavior();
+            EnergyFilter.Stub(x => x.PrismEnergyShift).PropertyBehavior();
+            EnergyFilter.Stub(x => x.GetPrismEnergyShiftRange()).Return(new RangeData<double>(-10000, 10000));
+            EnergyFilter.Stub(x => x.AdjustVoltage).PropertyBehavior();
+            EnergyFilter.Stub(x => x.DriftTubeVoltage).PropertyBehavior();
+            EnergyFilter.Stub(x => x.HighTensionOffset).PropertyBehavior();
+            EnergyFilter.Stub(x => x.GetHighTensionOffsetRange()).Return(new RangeData<double>(-50, 3000));
+            EnergyFilter.Stub(x => x.SlitWidth).PropertyBehavior();
+            EnergyFilter.Stub(x => x.GetSlitWidthRange()).Return(new RangeData<double>(0, 12));
+            EnergyFilter.Stub(x => x.Name).Return("Quantum");
+            EnergyFilter.Stub(x => x.Mode).PropertyBehavior();
         }
 
         /// <summary>
@@ -296,13 +296,13 @@ namespace Rendario.Applications.Common.TestUtils
             var exposure = GetCameraExposureParametersMock();
 
             var cameraAcqParams = MockRepository.GenerateMock<ITestableFractionatingAndDirectDetectionAcqParams>();
-            ((ICameraAcqParams)cameraAcqParams).Stub(x => x.Shuttering).Return(shutter);
-            ((ICameraAcqParams) cameraAcqParams).Stub(x => x.Readout).Return(readout);
-            ((ICameraAcqParams) cameraAcqParams).Stub(x => x.Exposure).Return(exposure);
+            cameraAcqParams.Stub(x => x.Shuttering).Return(shutter);
+            cameraAcqParams.Stub(x => x.Readout).Return(readout);
+            cameraAcqParams.Stub(x => x.Exposure).Return(exposure);
 
             var fractionations = MockRepository.GenerateMock<IFractionationType>();
             fractionations.Stub(x => x.Enabled).Return(true);
-            ((IFractionatingParams)cameraAcqParams).Stub(x => x.FractionationType).Return(fractionations);
+            cameraAcqParams.Stub(x => x.FractionationType).Return(fractionations);
 
             return cameraAcqParams;
         }
@@ -314,13 +314,13 @@ namespace Rendario.Applications.Common.TestUtils
             var exposure = GetCameraExposureParametersMock();
 
             var cameraAcqParams = MockRepository.GenerateMock<IFalconAcqParams>();
-            ((ICameraAcqParams)cameraAcqParams).Stub(x => x.Shuttering).Return(shutter);
-            ((ICameraAcqParams)cameraAcqParams).Stub(x => x.Readout).Return(readout);
-            ((ICameraAcqParams)cameraAcqParams).Stub(x => x.Exposure).Return(exposure);
+            cameraAcqParams.Stub(x => x.Shuttering).Return(shutter);
+            cameraAcqParams.Stub(x => x.Readout).Return(readout);
+            cameraAcqParams.Stub(x => x.Exposure).Return(exposure);
 
             var fractionations = MockRepository.GenerateMock<IFractionationType>();
             fractionations.Stub(x => x.Enabled).Return(true);
-            ((IFractionatingParams)cameraAcqParams).Stub(x => x.FractionationType).Return(fractionations);
+            cameraAcqParams.Stub(x => x.FractionationType).Return(fractionations);
 
             return cameraAcqParams;
         }
@@ -332,9 +332,9 @@ namespace Rendario.Applications.Common.TestUtils
             var exposure = GetCameraExposureParametersMock();
 
             var cameraAcqParams = MockRepository.GenerateMock<IBioQuantumAcqParams>();
-            ((ICameraAcqParams)cameraAcqParams).Stub(x => x.Shuttering).Return(shutter);
-            ((ICameraAcqParams)cameraAcqParams).Stub(x => x.Readout).Return(readout);
-            ((ICameraAcqParams)cameraAcqParams).Stub(x => x.Exposure).Return(exposure);
+            cameraAcqParams.Stub(x => x.Shuttering).Return(shutter);
+            cameraAcqParams.Stub(x => x.Readout).Return(readout);
+            cameraAcqParams.Stub(x => x.Exposure).Return(exposure);
 
             return cameraAcqParams;
         }
@@ -382,7 +382,7 @@ namespace Rendario.Applications.Common.TestUtils
         public IFluCamCameraDetector GetFluCamMock()
         {
             var fluCamDetector = MockRepository.GenerateMock<IFluCamCameraDetector>();
-            ((IDetector)fluCamDetector).Stub(x => x.Name).Return("flucam");
+            fluCamDetector.Stub(x => x.Name).Return("flucam");
 
             var flucamAcqParams = MockRepository.GenerateMock<IFlucamAcqParams>();
             flucamAcqParams.Stub(x => x.CorrectionMode).PropertyBehavior();
@@ -390,7 +390,7 @@ namespace Rendario.Applications.Common.TestUtils
             flucamAcqParams.Stub(x => x.ExposureTime).PropertyBehavior();
             flucamAcqParams.Stub(x => x.Gain).PropertyBehavior();   
             flucamAcqParams.Binning = new Resolution(1, 1);
-            ((IFluCamDetector)fluCamDetector).Stub(x => x.GetDefaultFluCamAcqParams()).Return(flucamAcqParams);
+            fluCamDetector.Stub(x => x.GetDefaultFluCamAcqParams()).Return(flucamAcqParams);
 
             return fluCamDetector;
         }
