@@ -406,14 +406,13 @@ namespace Rendario.Applications.Common.TestUtils
             Mock<ICameraExposureParams> exposure = new Mock<ICameraExposureParams>();
             exposure.SetupProperty(x => x.ExposureTime, 0.0);
 
-            // This is a Ceta parameter mock even though the variable name refers to Falcon EC. No
-            // fractionation type is set up for it.
-            Mock<ICetaAcqParams> falconECAcqParams = new Mock<ICetaAcqParams>();
-            falconECAcqParams.Setup(x => x.Shuttering).Returns(shuttering.Object);
-            falconECAcqParams.Setup(x => x.Readout).Returns(readout.Object);
-            falconECAcqParams.Setup(x => x.Exposure).Returns(exposure.Object);
+            // No fractionation type is set up for the Ceta parameters.
+            Mock<ICetaAcqParams> cetaAcqParams = new Mock<ICetaAcqParams>();
+            cetaAcqParams.Setup(x => x.Shuttering).Returns(shuttering.Object);
+            cetaAcqParams.Setup(x => x.Readout).Returns(readout.Object);
+            cetaAcqParams.Setup(x => x.Exposure).Returns(exposure.Object);
 
-            return falconECAcqParams.Object;
+            return cetaAcqParams.Object;
         }
 
         /// <summary>
@@ -617,9 +616,9 @@ namespace Rendario.Applications.Common.TestUtils
             aperture4Mock.Setup(x => x.Name).Returns("100");
             aperture4Mock.Setup(x => x.Diameter).Returns(100);
 
-            // This one list is shared by all four mechanisms, not just C2. Each aperture's name is
-            // its diameter as text: 20, 50, 70 and 100.
-            List<IAperture> c2Apertures = new List<IAperture> { aperture1Mock.Object, aperture2Mock.Object, aperture3Mock.Object, aperture4Mock.Object };
+            // This one list is shared by all four mechanisms. Each aperture's name is its diameter
+            // as text: 20, 50, 70 and 100.
+            List<IAperture> apertures = new List<IAperture> { aperture1Mock.Object, aperture2Mock.Object, aperture3Mock.Object, aperture4Mock.Object };
 
             Mock<IApertureMechanism> apertureMechanism1Mock = new Mock<IApertureMechanism>();
             Mock<IApertureMechanism> apertureMechanism2Mock = new Mock<IApertureMechanism>();
@@ -629,26 +628,26 @@ namespace Rendario.Applications.Common.TestUtils
             apertureMechanism1Mock.Setup(x => x.Id).Returns(ApertureMechanismId.C1);
             apertureMechanism1Mock.Setup(x => x.Type).Returns(ApertureMechanismType.Bidirectional);
             apertureMechanism1Mock.Setup(x => x.IsRetractable).Returns(true);
-            apertureMechanism1Mock.Setup(x => x.Apertures).Returns(c2Apertures);
+            apertureMechanism1Mock.Setup(x => x.Apertures).Returns(apertures);
             // Every mechanism reports the 20 aperture as selected.
             apertureMechanism1Mock.Setup(x => x.SelectedAperture).Returns(aperture1Mock.Object);
 
             apertureMechanism2Mock.Setup(x => x.Id).Returns(ApertureMechanismId.C2);
             apertureMechanism2Mock.Setup(x => x.Type).Returns(ApertureMechanismType.Unidirectional);
             apertureMechanism2Mock.Setup(x => x.IsRetractable).Returns(false);
-            apertureMechanism2Mock.Setup(x => x.Apertures).Returns(c2Apertures);
+            apertureMechanism2Mock.Setup(x => x.Apertures).Returns(apertures);
             apertureMechanism2Mock.Setup(x => x.SelectedAperture).Returns(aperture1Mock.Object);
 
             apertureMechanism3Mock.Setup(x => x.Id).Returns(ApertureMechanismId.OL);
             apertureMechanism3Mock.Setup(x => x.Type).Returns(ApertureMechanismType.Bidirectional);
             apertureMechanism3Mock.Setup(x => x.IsRetractable).Returns(true);
-            apertureMechanism3Mock.Setup(x => x.Apertures).Returns(c2Apertures);
+            apertureMechanism3Mock.Setup(x => x.Apertures).Returns(apertures);
             apertureMechanism3Mock.Setup(x => x.SelectedAperture).Returns(aperture1Mock.Object);
 
             // IsRetractable is not set up for SAPD, so the loose mock returns false for it.
             apertureMechanism4Mock.Setup(x => x.Id).Returns(ApertureMechanismId.SAPD);
             apertureMechanism4Mock.Setup(x => x.Type).Returns(ApertureMechanismType.Bidirectional);
-            apertureMechanism4Mock.Setup(x => x.Apertures).Returns(c2Apertures);
+            apertureMechanism4Mock.Setup(x => x.Apertures).Returns(apertures);
             apertureMechanism4Mock.Setup(x => x.SelectedAperture).Returns(aperture1Mock.Object);
 
             // The list order is C1, OL, SAPD, C2, not the order in which the mechanisms were
@@ -777,11 +776,9 @@ namespace Rendario.Applications.Common.TestUtils
         {
             IFluCamCameraDetector fluCamMock = GetFluCamMock();
 
-            // This explicit cast succeeds only because the object is a mock of
-            // IFluCamCameraDetector. If that interface did not derive from IFluCamDetector, the
-            // cast would throw InvalidCastException at run time. The recursive setup goes through
-            // Instrument.Acquisition rather than the Acquisition field.
-            Instrument.Setup(x => x.Acquisition.FindFluCam()).Returns((IFluCamDetector)fluCamMock);
+            // The recursive setup goes through Instrument.Acquisition rather than the Acquisition
+            // field.
+            Instrument.Setup(x => x.Acquisition.FindFluCam()).Returns(fluCamMock);
         }
         #endregion
 
