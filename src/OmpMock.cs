@@ -8,6 +8,7 @@ using Rendario.Applications.Common.Types;
 using Rendario.Imaging;
 using Rendario.SharedObjects;
 using Rhino.Mocks;
+using SourceSmokeControllerDriver;
 using static Rendario.Applications.Common.Omp.Interface.HelperClasses.SuperXSupport;
 
 namespace Rendario.Applications.Common.TestUtils
@@ -67,7 +68,7 @@ namespace Rendario.Applications.Common.TestUtils
 
             // A real GunLens value is used here, not a mock, so its two constructor arguments are
             // the values that GetGunLens hands to the code under test.
-            AGunLens = new GunLens(3, 0);
+            AGunLens = new GunLens(3, RendarioSourceType.ColdFEG);
             FieldEmissionSource.Stub(x => x.GetGunLens()).Return(AGunLens);
 
             Column.Stub(x => x.Source).Return(Source);
@@ -155,14 +156,14 @@ namespace Rendario.Applications.Common.TestUtils
         /// </summary>
         public static IDisposable CreateOmpMockAndReplaceInstrumentWithMockedInstrument(int nrSuperXDetectors = 1)
         {
-            var engine = new OmpMock();
+            var ompMock = new OmpMock();
             // Enumerable.Repeat yields the same single mock nrSuperXDetectors times, so every
             // entry in the list is one object and a stub set on it shows through every element.
             // With 0 the list is empty.
             IEnumerable<ISuperXDetector> superXDetectors = Enumerable.Repeat(MockRepository.GenerateMock<ISuperXDetector>(), nrSuperXDetectors);
             IList<IEdxDetector> edxDetectors = superXDetectors.Cast<IEdxDetector>().ToList();
-            engine.Detectors.Stub(x => x.EdxDetectors).Return(edxDetectors);
-            return engine;
+            ompMock.Detectors.Stub(x => x.EdxDetectors).Return(edxDetectors);
+            return ompMock;
         }
 
         /// <summary>
